@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SoftMasking.Samples
+{
+    public class Item : MonoBehaviour
+    {
+        public Image image;
+        public Text title;
+        public Text description;
+        public RectTransform healthBar;
+        public RectTransform damageBar;
+
+        /// <summary>
+        /// Health and damage are fractions from 0 to 1 that set the right anchor of each bar, so
+        /// 0.5 fills half the width.
+        /// </summary>
+        public void Set(string name, Sprite sprite, Color color, float health, float damage)
+        {
+			// Each reference is optional and unset ones are skipped.
+			if (image) {
+				image.sprite = sprite;
+				image.color = color;
+			}
+			if (title)
+	            title.text = name;
+	        if (description)
+	            description.text = "The short description of " + name;
+	        if (healthBar)
+	            healthBar.anchorMax = new Vector2(health, 1);
+	        if (damageBar)
+	            damageBar.anchorMax = new Vector2(damage, 1);
+        }
+    }
+}
