@@ -174,6 +174,8 @@ public class CharacterProfile : MonoBehaviour
     {
         if (ES2.Exists("CompletedEndings_" + conversation.Id + ".txt?tag=endingsArray"))
             endingsArray = ES2.LoadArray<int>("CompletedEndings_" + conversation.Id + ".txt?tag=endingsArray");
+        else
+            endingsArray = new int[4];
     }
 
     public int GetTotalCompletedEndings()

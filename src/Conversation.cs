@@ -27,6 +27,7 @@ public class Conversation : MonoBehaviour
         LocalPushWrapper.ClearAllOfType((NoticeType)(1 + Id));
 #endif
 
+        MainView.Instance.OpenConversation = this;
         MainView.Instance.ToggleAnswerButtons(false);
         MainView.Instance.PrintWaitingText(string.Empty);
         currentPrintItem = null;

@@ -34,6 +34,8 @@ public class ConversationTestScene : MonoBehaviour
     public void Initialize()
     {
         conversationScore = GetComponent<ConversationScore>();
+        // The answers are kept in the Conversation's list, the one Encounter.AddNewQuestion reads.
+        AnswerIndexes = GetComponent<Conversation>().AnswerIndexes;
         // Initialize must run before any answer click, since OnAnswerButtonClickCoroutine reads
         // conversationScore.
         StartCoroutine(FeedCoroutine());
@@ -71,7 +73,7 @@ public class ConversationTestScene : MonoBehaviour
         }
         if (feedItem.Type == FeedItemType.Ending)
         {
-            StartCoroutine(PlayEnding(feedItem.Endings));
+            StartCoroutine(PlayEnding(feedItem));
             yield break;
         }
         // Each step starts a fresh coroutine instead of looping, so the chain runs until an Input
@@ -150,6 +152,8 @@ public class ConversationTestScene : MonoBehaviour
         // matches.
         Alternative alternative = currentFeedItem.Alternatives.Where(a => a.Index == key).FirstOrDefault();
         conversationScore.ReportScore(alternative.Points);
+        // The feed hands back this Input until it records an answer.
+        State.Encounters[Id].CurrentFeed.ReportAnswer(key - 1);
         yield return PrintText(alternative.Content, true);
         // The key is recorded after the answer bubble prints, so AnswerIndexes grows by one per
         // answered Input.
@@ -157,11 +161,10 @@ public class ConversationTestScene : MonoBehaviour
         StartCoroutine(FeedCoroutine());
     }
 
-    IEnumerator PlayEnding(List<FeedItem> endings)
+    IEnumerator PlayEnding(FeedItem ending)
     {
         yield return new WaitForSeconds(.1f);
-        // GetEndingIndex must return a valid index into endings.
-        FeedItem ending = endings[conversationScore.GetEndingIndex()];
+        // The parser keeps the ending's text in Content.
         // Hides the feed panel and shows the ending panel, each found as the parent of its
         // content.
         FeedGroup.transform.parent.gameObject.SetActive(false);

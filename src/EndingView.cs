@@ -114,7 +114,8 @@ public class EndingView : MonoBehaviour
         mask.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0, 0);
         while (t < FadeDuration)
         {
-            t += Time.deltaTime;
+            // Holding F shortens TimeBetweenCharacters, and the reveal speeds up by the same factor.
+            t += Time.deltaTime * ogTime / TimeBetweenCharacters;
             // The mask height grows linearly from 0 to its measured height over FadeDuration
             // seconds.
             mask.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, -ogMaskPos, Mathf.Lerp(0, ogMaskSize.y, t / FadeDuration));

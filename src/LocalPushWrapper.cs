@@ -15,10 +15,11 @@ public class LocalPushWrapper {
 	}
 
 	/// <summary>
-	/// Scheduling is skipped when "notifications_enabled" is 0; a missing key counts as enabled.
+	/// Scheduling is skipped when "allowPush", the settings' notifications switch, is 0; a missing key
+	/// counts as enabled.
 	/// </summary>
 	public static void ScheduleNotice(NoticeType t, DateTime fireDate, string message, string customId = "") {
-		if (PlayerPrefs.GetInt("notifications_enabled", 1) == 0) return;
+		if (PlayerPrefs.GetInt("allowPush", 1) == 0) return;
 		LocalPushWrapperAndroid.ScheduleNotice(t, fireDate, message, customId);
 	}
 }

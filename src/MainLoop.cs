@@ -36,6 +36,21 @@ public class MainLoop : MonoBehaviour {
         isDebug = false;
 
         Application.targetFrameRate = 30;
+
+        // A notice received while the game was closed clears its type.
+        LocalPushWrapperAndroid.CheckForNotifications();
+        // Every Start that reads State.Encounters runs after this.
+        State.Load();
+    }
+
+    void OnApplicationPause(bool paused) {
+        if (paused) {
+            State.Save();
+        }
+    }
+
+    void OnApplicationQuit() {
+        State.Save();
     }
 
     public void OpenTutorialPopup() {

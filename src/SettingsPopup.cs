@@ -38,7 +38,7 @@ public class SettingsPopup : MonoBehaviour {
         MusicToggle.isOn = AudioManager.Instance.musicVolume != 0;
         EffectsToggle.isOn = AudioManager.Instance.fxVolume != 0;
 
-        // Reads "allowPush", not the "notifications_enabled" key that LocalPushWrapper checks.
+        // LocalPushWrapper checks the same "allowPush" key before it schedules a notice.
         NotificationsToggle.isOn = PlayerPrefs.GetInt("allowPush", 1) == 1;
     }
 
@@ -96,6 +96,7 @@ public class SettingsPopup : MonoBehaviour {
         var profiles = FindObjectsOfType<CharacterProfile>();
         for (int i = 0; i < profiles.Length; i++) {
             profiles[i].ToggleCompletedEnding(false);
+            profiles[i].GetComponent<ConversationScore>().ResetScore();
         }
 
         EventTracker.Instance.LogGeneric("ResetProgress");

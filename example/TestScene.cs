@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Editor;
+
+/// <summary>The conversation test scene as the editor holds it: one character's encounter with plain templates and a start button.</summary>
+static class TestScene
+{
+    public static GameObject Build()
+    {
+        var scene = new GameObject("Scene");
+        scene.SetActive(false);
+        Application.productName = "ChatStoryTestScene";
+
+        var mainLoop = Add<MainLoop>("MainLoop", scene.transform);
+        var character = Obj("Anna", mainLoop.transform, typeof(Conversation), typeof(ConversationTestScene));
+        mainLoop.Conversations = new[] { character.GetComponent<Conversation>() };
+        var profile = character.GetComponent<CharacterProfile>();
+        var hidden = Obj("Profile", character.transform, typeof(CanvasGroup));
+        hidden.SetActive(false);
+        profile.NameField = profile.AgeSexLocationField = Label("Text", hidden.transform, "");
+        profile.Set("CompletedEndings", Label("Count", Obj("Endings", hidden.transform).transform, ""));
+        profile.ProfileButton = Add<Button>("Button", hidden.transform);
+        profile.UIGroup = hidden.GetComponent<CanvasGroup>();
+        profile.Notification = hidden;
+
+        var canvas = Obj("Canvas", scene.transform);
+        var feedGroup = Obj("FeedGroup", Obj("Feed", canvas.transform).transform);
+        var answerGroup = Obj("Answers", canvas.transform);
+        var endingPanel = Obj("EndingPanel", canvas.transform);
+        endingPanel.SetActive(false);
+        var test = character.GetComponent<ConversationTestScene>()
+            .Set("Question", Template("Question", feedGroup.transform))
+            .Set("Answer", Template("Answer", feedGroup.transform))
+            .Set("WaitTime", Template("WaitTime", feedGroup.transform))
+            .Set("FeedGroup", feedGroup)
+            .Set("AnswerButton", Template("AnswerButton", answerGroup.transform, typeof(Button)))
+            .Set("AnswerButtonGroup", answerGroup)
+            .Set("EndingText", Label("EndingText", endingPanel.transform, ""));
+        Btn("Start", canvas.transform, "Start", test.Initialize);
+
+        scene.SetActive(true);
+        return scene;
+    }
+
+    static GameObject Template(string name, Transform parent, params System.Type[] components)
+    {
+        var template = Obj(name, parent, components);
+        Label("Text", template.transform, "");
+        template.SetActive(false);
+        return template;
+    }
+}
