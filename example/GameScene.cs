@@ -9,7 +9,7 @@ using static Editor;
 using Type = AnimationElement.AnimationType;
 
 /// <summary>The game's scene as the editor holds it: built inactive, its fields set, then activated, which runs Awake.</summary>
-static class GameScene
+public static class GameScene
 {
     public static GameObject Build()
     {
@@ -100,21 +100,21 @@ static class GameScene
         for (int q = 0; q < 2; q++)
         {
             var question = Add<ToggleGroup>("Question" + q, survey.Container);
-            Add<SurveyQuestionText>("Text", question.transform).Parent = question.transform;
+            Labelled<SurveyQuestionText>("Text", question.transform).Parent = question.transform;
             for (int a = 1; a <= 3; a++)
             {
                 var toggle = Add<Toggle>("Option" + a, question.transform);
                 toggle.group = question;
-                Add<SurveyQuestionAlternative>("Text", toggle.transform).Parent = question.transform;
+                Labelled<SurveyQuestionAlternative>("Text", toggle.transform).Parent = question.transform;
             }
         }
         var sliderQuestion = Obj("Question2", survey.Container, typeof(ToggleGroup)).AddComponent<SurveyQuestionSlider>();
-        Add<SurveyQuestionText>("Text", sliderQuestion.transform).Parent = sliderQuestion.transform;
-        Add<SurveyQuestionPrefix>("Prefix", sliderQuestion.transform).Parent = sliderQuestion.transform;
+        Labelled<SurveyQuestionText>("Text", sliderQuestion.transform).Parent = sliderQuestion.transform;
+        Labelled<SurveyQuestionPrefix>("Prefix", sliderQuestion.transform).Parent = sliderQuestion.transform;
         sliderQuestion.slider = Add<Slider>("Score", sliderQuestion.transform);
         sliderQuestion.slider.maxValue = 10;
         sliderQuestion.sliderValueText = Label("Value", sliderQuestion.transform, "0");
-        Add<SurveyQuestionSuffix>("Suffix", sliderQuestion.transform).Parent = sliderQuestion.transform;
+        Labelled<SurveyQuestionSuffix>("Suffix", sliderQuestion.transform).Parent = sliderQuestion.transform;
         Obj("End", survey.Container);
         Btn("Submit", surveyPanel.transform, "Submit", survey.OnSubmit);
         Btn("CloseSurvey", surveyPanel.transform, "Close", () => panels.CloseOverlayElement(surveyPanel));
@@ -158,6 +158,11 @@ static class GameScene
         character.Bio = Add<TextMeshProUGUI>("Bio", character.UIGroup.transform);
         character.Bio.text = bio;
         return character.GetComponent<Conversation>();
+    }
+
+    static T Labelled<T>(string name, Transform parent) where T : Component
+    {
+        return Obj(name, parent, typeof(Text), typeof(T)).GetComponent<T>();
     }
 
     static ChatBubble Bubble(string name, Transform parent)

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using static Editor;
 
 /// <summary>The conversation test scene as the editor holds it: one character's encounter with plain templates and a start button.</summary>
-static class TestScene
+public static class TestScene
 {
     public static GameObject Build()
     {

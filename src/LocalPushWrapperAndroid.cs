@@ -26,6 +26,8 @@ public class LocalPushWrapperAndroid {
 
 	public static void ClearAll() {
 		EtceteraAndroid.cancelAllNotifications();
+		// The ids in memory go too, or the next save writes the cancelled ones back.
+		localNotificationIds.Clear();
 		ES2.Delete("lpnIds");
 	}
 
