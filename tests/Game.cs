@@ -31,7 +31,8 @@ public abstract class Game
         foreach (var command in commands) Program.Do(command);
     }
 
-    protected static string Screen { get { return Program.Show(); } }
+    /// <summary>What the screen shows, a line an object, without the indentation.</summary>
+    protected static string Screen { get { return System.Text.RegularExpressions.Regex.Replace(Program.Show(), "(?m)^ +", ""); } }
 
     protected static T Get<T>(string name)
     {

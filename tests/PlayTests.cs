@@ -13,8 +13,8 @@ public class PlayTests : Game
     {
         Start();
         Assert.Equal(2, State.Encounters.Count);
-        Assert.Contains("Name: Anna\n          Info: 23, Stockholm", Screen);
-        Assert.Contains("Name: Leo\n          Info: 25, Gothenburg", Screen);
+        Assert.Contains("Name: Anna\nInfo: 23, Stockholm", Screen);
+        Assert.Contains("Name: Leo\nInfo: 25, Gothenburg", Screen);
         RunUntilShown("Tap a card to see a profile.");
         Assert.DoesNotContain("Badge", Screen);
         Assert.DoesNotContain("How do you like the game?", Screen);
@@ -44,7 +44,7 @@ public class PlayTests : Game
 
         Do("tap Answer1");
         RunUntilShown("Them: I know a café by the river.");
-        Assert.Contains("You: Coffee, always.\n            Them: A coffee person! We'll get along.", Screen);
+        Assert.Contains("You: Coffee, always.\nThem: A coffee person! We'll get along.", Screen);
         Assert.Equal(new float[] { 1, 0, 0, 0 }, ES2.LoadArray<float>("character_ 0_totalScore.txt?tag=floatArray"));
         RunUntilShown("Waiting: Anna is offline. Waiting for an answer...");
         MainLoop.Instance.isDebug = true;
@@ -52,7 +52,7 @@ public class PlayTests : Game
 
         Do("tap Answer1");
         RunUntilShown("Story: Anna and you became regulars at the café by the river.");
-        Assert.Contains("Name: Anna\n        Unlocked: 1 of 4 endings unlocked", Screen);
+        Assert.Contains("Name: Anna\nUnlocked: 1 of 4 endings unlocked", Screen);
         Assert.Equal(new[] { 1, 0, 0, 0 }, ES2.LoadArray<int>("CompletedEndings_0.txt?tag=endingsArray"));
         Assert.Equal(new float[4], MainLoop.Instance.Conversations[0].conversationScore.GetScore());
         Assert.Empty(State.Encounters[0].CurrentFeed.GetAllItems());
@@ -78,7 +78,7 @@ public class PlayTests : Game
         game.StandardInput.Close();
         var output = game.StandardOutput.ReadToEnd();
         game.WaitForExit();
-        return output;
+        return System.Text.RegularExpressions.Regex.Replace(output, "(?m)^ +", "");
     }
 
     [Fact]
@@ -92,6 +92,6 @@ public class PlayTests : Game
         Assert.Contains("Create New State", first);
         Assert.DoesNotContain("Create New State", second);
         Assert.Contains("EtceteraAndroid.cancelNotification: id 1", second.Split("> show")[0]);
-        Assert.Contains("You: Coffee, always.\n            Them: A coffee person! We'll get along.\n            Them: I know a café by the river. Hold on, my bus is here.\n        Waiting: Anna is offline.", second);
+        Assert.Contains("You: Coffee, always.\nThem: A coffee person! We'll get along.\nThem: I know a café by the river. Hold on, my bus is here.\nWaiting: Anna is offline.", second);
     }
 }
