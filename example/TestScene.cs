@@ -12,16 +12,10 @@ public static class TestScene
         Application.productName = "ChatStoryTestScene";
 
         var mainLoop = Add<MainLoop>("MainLoop", scene.transform);
-        var character = Obj("Anna", mainLoop.transform, typeof(Conversation), typeof(ConversationTestScene));
-        mainLoop.Conversations = new[] { character.GetComponent<Conversation>() };
-        var profile = character.GetComponent<CharacterProfile>();
-        var hidden = Obj("Profile", character.transform, typeof(CanvasGroup));
-        hidden.SetActive(false);
-        profile.NameField = profile.AgeSexLocationField = Label("Text", hidden.transform, "");
-        profile.Set("CompletedEndings", Label("Count", Obj("Endings", hidden.transform).transform, ""));
-        profile.ProfileButton = Add<Button>("Button", hidden.transform);
-        profile.UIGroup = hidden.GetComponent<CanvasGroup>();
-        profile.Notification = hidden;
+        // The story files hold two characters, so the parser needs both conversations.
+        mainLoop.Conversations = new[] { Character("Anna", mainLoop), Character("Leo", mainLoop) };
+        var character = mainLoop.Conversations[0].gameObject;
+        character.AddComponent<ConversationTestScene>();
 
         var canvas = Obj("Canvas", scene.transform);
         var feedGroup = Obj("FeedGroup", Obj("Feed", canvas.transform).transform);
@@ -40,6 +34,19 @@ public static class TestScene
 
         scene.SetActive(true);
         return scene;
+    }
+
+    static Conversation Character(string name, MainLoop mainLoop)
+    {
+        var profile = Obj(name, mainLoop.transform, typeof(Conversation)).GetComponent<CharacterProfile>();
+        var hidden = Obj("Profile", profile.transform, typeof(CanvasGroup));
+        hidden.SetActive(false);
+        profile.NameField = profile.AgeSexLocationField = Label("Text", hidden.transform, "");
+        profile.Set("CompletedEndings", Label("Count", Obj("Endings", hidden.transform).transform, ""));
+        profile.ProfileButton = Add<Button>("Button", hidden.transform);
+        profile.UIGroup = hidden.GetComponent<CanvasGroup>();
+        profile.Notification = Label("Badge", hidden.transform, "").gameObject;
+        return profile.GetComponent<Conversation>();
     }
 
     static GameObject Template(string name, Transform parent, params System.Type[] components)
