@@ -45,8 +45,8 @@ static class Editor
         var button = Add<Button>(name, parent);
         Label("Label", button.transform, label);
         var sound = button.gameObject.AddComponent<ButtonClick>().Set("buttonSound", Click);
-        button.onClick.AddListener(sound.PlayButtonSound);
-        if (onClick != null) button.onClick.AddListener(onClick);
+        button.onClick.AddPersistentListener(sound.PlayButtonSound);
+        if (onClick != null) button.onClick.AddPersistentListener(onClick);
         return button;
     }
 

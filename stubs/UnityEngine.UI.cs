@@ -12,10 +12,13 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase { }
 
     public class UnityEvent : UnityEventBase {
+        List<UnityAction> persistent = new List<UnityAction>();
         List<UnityAction> listeners = new List<UnityAction>();
+        /// <summary>A listener set in the editor, as a scene holds it: RemoveAllListeners keeps it.</summary>
+        public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+        public void Invoke() { foreach (var l in persistent.Concat(listeners).ToList()) l(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase {
