@@ -16,7 +16,11 @@ public abstract class Game
         Environment.SetEnvironmentVariable("HOME", Home);
         Engine.Clear();
         LocalPushWrapper.ClearAll();
+        SetSurveyIndex(0);
     }
+
+    /// <summary>The survey's index is read once a run, so each test sets the one its fresh home folder would give.</summary>
+    protected static void SetSurveyIndex(int index) { typeof(Survey).GetProperty("CurrentIndex").SetValue(null, index); }
 
     /// <summary>Starts the game as the program does; again, it starts from what was saved.</summary>
     protected static void Start(float seconds = 0.2f)

@@ -9,8 +9,6 @@ using Xunit;
 /// <summary>Jobs 8 and 11: the survey against the server stand-in, and the reminder notices.</summary>
 public class SurveyAndNoticeTests : Game
 {
-    static void SetSurveyIndex(int index) { typeof(Survey).GetProperty("CurrentIndex").SetValue(null, index); }
-
     [Fact]
     public void SurveyAnswersReachTheServerAndTheNextQuestionShows()
     {
@@ -19,7 +17,6 @@ public class SurveyAndNoticeTests : Game
         API.BaseUrl = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
         listener.Stop();
         using var server = new SurveyServer(API.BaseUrl);
-        SetSurveyIndex(0);
         PlayerPrefs.SetInt("num_endings", 3);
         Start();
         RunUntilShown("Text: How do you like the game?\n[Option1: off]\nText: A lot");
