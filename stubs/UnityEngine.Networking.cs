@@ -9,8 +9,6 @@ namespace UnityEngine.Networking
         static HttpClient client = new HttpClient();
         HttpRequestMessage message;
         public string error { get; private set; }
-        public string text { get; private set; }
-        public long responseCode { get; private set; }
 
         public static UnityWebRequest Post(string uri, string postData, string contentType) {
             var request = new UnityWebRequest { message = new HttpRequestMessage(HttpMethod.Post, uri) };
@@ -22,11 +20,7 @@ namespace UnityEngine.Networking
             var operation = new UnityWebRequestAsyncOperation { webRequest = this };
             client.SendAsync(message).ContinueWith(t => {
                 if (t.IsFaulted) error = t.Exception.GetBaseException().Message;
-                else {
-                    responseCode = (long)t.Result.StatusCode;
-                    text = t.Result.Content.ReadAsStringAsync().Result;
-                    if (!t.Result.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode;
-                }
+                else if (!t.Result.IsSuccessStatusCode) error = "HTTP " + (int)t.Result.StatusCode;
                 operation.isDone = true;
             });
             return operation;

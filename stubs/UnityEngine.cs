@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void Destroy(Object o) { Engine.Destroy(o); }
         public static void DontDestroyOnLoad(Object o) { }
 
-        public static T Instantiate<T>(T original) where T : Object { return Engine.Copy(original, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Engine.Copy(original, null); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return Engine.Copy(original, parent); }
 
@@ -269,10 +268,8 @@ namespace UnityEngine
         static void Set(string key, object value) { Values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
         public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value); }
         public static void Save() { System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Values)); }
     }
 

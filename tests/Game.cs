@@ -60,6 +60,8 @@ public abstract class Game
     {
         Do("tap " + name);
         Engine.Run(0.5f);
+        // A panel that is animating ignores a new request.
+        RunUntil(() => !UnityEngine.Object.FindObjectsOfType<AnimationElement>().Any(e => e.isAnimating));
         Do("tap " + name);
         RunUntil(() => SevenTeensProto.MainView.Instance.ChatView.IsActive);
     }

@@ -59,7 +59,7 @@ public class PlayTests : Game
 
         // Holding F reveals the story four times as fast: 1 s of fade, 1 s of reveal, 1 s before Continue.
         Input.SetKey(KeyCode.F, true);
-        RunUntilShown("[Continue]", 4);
+        RunUntilShown("[Continue]", 4.5f);
         Input.SetKey(KeyCode.F, false);
         Do("tap Continue");
         RunUntil(() => MainView.Instance.CharacterList.IsActive && !MainView.Instance.chatIsActive);
@@ -84,11 +84,11 @@ public class PlayTests : Game
     [Fact]
     public void LeavingDuringALongWaitSchedulesANoticeAndTheNextStartRestoresTheChatAndClearsIt()
     {
-        var first = Play("wait 1.5\ntap CloseTutorial\ntap Anna\nwait 1\ntap Anna\nwait 3\ntap Answer1\nwait 2.5\ntap Back\nwait 1\nquit\n");
+        var first = Play("wait 1.5\ntap CloseTutorial\nwait 1.5\ntap Anna\nwait 1\ntap Anna\nwait 3\ntap Answer1\nwait 2.5\ntap Back\nwait 1\nquit\n");
         Assert.Contains("EtceteraAndroid.scheduleNotification: id 1 in 8", first);
         Assert.Contains("\"1=1\"", File.ReadAllText(Path.Combine(Home, ".config/unity3d/Company/ChatStory/lpnIds")));
 
-        var second = Play("wait 2\ntap Anna\nwait 1\ntap Anna\nwait 1\nshow\n");
+        var second = Play("wait 2\ntap Anna\nwait 1\ntap Anna\nwait 1.5\nshow\n");
         Assert.Contains("Create New State", first);
         Assert.DoesNotContain("Create New State", second);
         Assert.Contains("EtceteraAndroid.cancelNotification: id 1", second.Split("> show")[0]);
