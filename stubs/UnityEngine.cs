@@ -584,7 +584,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) {
-            return !f.IsStatic && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+            return !f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
         static IEnumerable<FieldInfo> Fields(Type type) {
