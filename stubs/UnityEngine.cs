@@ -162,7 +162,6 @@ namespace UnityEngine
         public int GetSiblingIndex() { return Siblings.IndexOf(this); }
         public void SetSiblingIndex(int index) {
             if (parentTransform == null) return;
-            children.Remove(this);
             parentTransform.children.Remove(this);
             parentTransform.children.Insert(index, this);
         }
@@ -463,7 +462,8 @@ namespace UnityEngine
         /// <summary>Awake, then OnEnable, for each script of an object that is now active, then its children.</summary>
         internal static void Activate(GameObject g, bool children = true) {
             foreach (var b in g.components.OfType<MonoBehaviour>().ToList()) {
-                if (!g.activeInHierarchy || !b) return;
+                if (!g.activeInHierarchy) return;
+                if (!b) continue;
                 if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
                 if (b.enabled && !b.onEnabled && b && g.activeInHierarchy) { b.onEnabled = true; Call(b, "OnEnable"); }
             }
