@@ -14,16 +14,14 @@ public static class TestScene
         var mainLoop = Add<MainLoop>("MainLoop", scene.transform);
         // The story files hold two characters, so the parser needs both conversations.
         mainLoop.Conversations = new[] { Character("Anna", mainLoop), Character("Leo", mainLoop) };
-        var character = mainLoop.Conversations[0].gameObject;
-        character.AddComponent<ConversationTestScene>();
+        var test = mainLoop.Conversations[0].gameObject.AddComponent<ConversationTestScene>();
 
         var canvas = Obj("Canvas", scene.transform);
         var feedGroup = Obj("FeedGroup", Obj("Feed", canvas.transform).transform);
         var answerGroup = Obj("Answers", canvas.transform);
         var endingPanel = Obj("EndingPanel", canvas.transform);
         endingPanel.SetActive(false);
-        var test = character.GetComponent<ConversationTestScene>()
-            .Set("Question", Template("Question", feedGroup.transform))
+        test.Set("Question", Template("Question", feedGroup.transform))
             .Set("Answer", Template("Answer", feedGroup.transform))
             .Set("WaitTime", Template("WaitTime", feedGroup.transform))
             .Set("FeedGroup", feedGroup)

@@ -440,6 +440,10 @@ namespace UnityEngine
             }
         }
 
+        static List<MonoBehaviour> ActiveScripts() {
+            return AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+        }
+
         /// <summary>Every live object, parents before children, in sibling order.</summary>
         public static List<GameObject> Objects() { return AllObjects().ToList(); }
 
@@ -527,7 +531,7 @@ namespace UnityEngine
             lastFrame = now;
             Time.time += Time.deltaTime;
             Time.frameCount++;
-            var live = AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            var live = ActiveScripts();
             foreach (var b in live)
                 if (b && b.awoken && b.enabled && !b.started && b.gameObject.activeInHierarchy) { b.started = true; Call(b, "Start"); }
             foreach (var b in live)
@@ -552,7 +556,7 @@ namespace UnityEngine
 
         /// <summary>Sends a message, such as OnApplicationPause or OnApplicationQuit, to every active script.</summary>
         public static void SendMessage(string message, params object[] args) {
-            foreach (var b in AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (var b in ActiveScripts())
                 if (b.enabled) Call(b, message, args);
         }
 
