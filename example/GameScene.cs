@@ -124,7 +124,6 @@ public static class GameScene
         tutorial.ChildElements = new[] { "Step1", "Step2" }.Select(s => Panel(s, tutorial.transform, Type.SCALE, false)).ToArray();
         Label("Text", tutorial.ChildElements[0].transform, "Tap a card to see a profile.");
         Label("Text", tutorial.ChildElements[1].transform, "Tap it again to chat.");
-        foreach (var step in tutorial.ChildElements) step.isChild = true;
         Btn("CloseTutorial", tutorial.transform, "Got it", () => panels.CloseOverlayElement(tutorial));
         mainLoop.Set("TutorialPopup", tutorial);
         var greeting = Panel("Greeting", panels.transform, Type.FADE, true, true);

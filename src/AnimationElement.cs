@@ -73,8 +73,7 @@ public class AnimationElement : MonoBehaviour {
 
         if (ChildElements.Length > 0) {
             for (int i = 0; i < ChildElements.Length; i++) {
-                // Marking children here keeps AnimationManager from treating them as main panels,
-                // provided this runs before the manager's Awake.
+                // AnimationManager marks them too, in its Awake, so they are never main panels.
                 ChildElements[i].isChild = true;
             }
         }
@@ -121,25 +120,38 @@ public class AnimationElement : MonoBehaviour {
         }
     }
 
-    public void RunAnimation() {
-        StartCoroutine(RunAnimationCoroutine());
+    /// <summary>
+    /// Starts a run and returns it, so a caller can wait for the panel to settle.
+    /// </summary>
+    public Coroutine RunAnimation() {
+        // A hidden panel can't run a coroutine, so a shown one is closed at once.
+        if (IsActive && !gameObject.activeInHierarchy) {
+            ToggleElement();
+            return null;
+        }
+        return StartCoroutine(RunAnimationCoroutine());
     }
 
     public IEnumerator RunAnimationCoroutine() {
+        // A request made while a tween runs is dropped, so the first run alone toggles.
+        if (isAnimating) {
+            yield break;
+        }
         yield return null;
 
         if (!IsActive) { //IN
             switch (InAnimation) {
                 case AnimationType.FADE:
-                    StartCoroutine(AnimationCoroutine(FadeCoroutine(0f, 1f)));
+                    yield return StartCoroutine(AnimationCoroutine(FadeCoroutine(0f, 1f)));
                     break;
                 case AnimationType.SLIDE:
-                    StartCoroutine(AnimationCoroutine(SlideCoroutine()));
+                    yield return StartCoroutine(AnimationCoroutine(SlideCoroutine()));
                     break;
                 case AnimationType.SCALE:
-                    StartCoroutine(AnimationCoroutine(ScaleCoroutine(Vector3.zero, Vector3.one)));
+                    yield return StartCoroutine(AnimationCoroutine(ScaleCoroutine(Vector3.zero, Vector3.one)));
                     break;
                 case AnimationType.NONE:
+                    ToggleElement();
                     yield break;
             }
         } else { //OUT
@@ -150,15 +162,16 @@ public class AnimationElement : MonoBehaviour {
             }
             switch (OutAnimation) {
                 case AnimationType.FADE:
-                    StartCoroutine(AnimationCoroutine(FadeCoroutine(1f, 0f)));
+                    yield return StartCoroutine(AnimationCoroutine(FadeCoroutine(1f, 0f)));
                     break;
                 case AnimationType.SLIDE:
-                    StartCoroutine(AnimationCoroutine(SlideCoroutine()));
+                    yield return StartCoroutine(AnimationCoroutine(SlideCoroutine()));
                     break;
                 case AnimationType.SCALE:
-                    StartCoroutine(AnimationCoroutine(ScaleCoroutine(Vector3.one, Vector3.zero)));
+                    yield return StartCoroutine(AnimationCoroutine(ScaleCoroutine(Vector3.one, Vector3.zero)));
                     break;
                 case AnimationType.NONE:
+                    ToggleElement();
                     yield break;
             }
         }

@@ -30,6 +30,12 @@ public class AnimationManager : MonoBehaviour {
 
     void GetElements() {
         elements.Clear();
+        // Each panel's children are marked here, since the panels' own Setup runs later, in Start.
+        for (int i = 0; i < e.Length; i++) {
+            foreach (AnimationElement child in e[i].ChildElements) {
+                child.isChild = true;
+            }
+        }
         for (int i = 0; i < e.Length; i++) {
             if (!e[i].isChild) {
                 elements.Add(e[i]);
@@ -84,8 +90,9 @@ public class AnimationManager : MonoBehaviour {
             }
         }
 
+        Coroutine run = null;
         if (element != activeElement) {
-            element.RunAnimation();
+            run = element.RunAnimation();
         }
         if (!element.IsOverlay) {
             activeElement = element;
@@ -93,9 +100,9 @@ public class AnimationManager : MonoBehaviour {
 
         if (queue.Count > 0) {
             Debug.Log("IN QUEUE");
-            // The next queued request waits until this panel settles; requeueing with true keeps
-            // it waiting again if something else is still busy.
-            yield return new WaitUntil(() => !element.isAnimating);
+            // The next queued request waits until this panel's run has ended; requeueing with true
+            // keeps it waiting again if something else is still busy.
+            yield return run;
             AnimationElement next = queue.Dequeue();
             OpenElement(next, true);
         }

@@ -100,30 +100,50 @@ public class PlayerTests : Game
         Start(0.5f);
         var panels = AnimationManager.Instance;
         var tutorial = Get<AnimationElement>("Tutorial");
+        var step1 = Get<AnimationElement>("Step1");
+        // The steps are the tutorial's, not main panels that the manager switches off.
         Assert.False(tutorial.gameObject.activeSelf);
-        RunUntil(() => tutorial.ChildElements.All(c => c.IsActive), 3);
-        Assert.True(Get<AnimationElement>("Step1").transform.localScale == Vector3.one);
+        Assert.True(step1.gameObject.activeSelf);
+        // Each step plays after the one before it, and the tutorial settles after its steps.
+        RunUntil(() => tutorial.ChildElements[1].isAnimating, 3);
+        Assert.True(step1.IsActive && step1.transform.localScale == Vector3.one);
+        Assert.False(tutorial.IsActive);
         Assert.False(Get<AnimationElement>("Greeting").gameObject.activeSelf);
 
         var list = MainView.Instance.CharacterList;
         var chat = MainView.Instance.ChatView;
         var settings = Get<AnimationElement>("SettingsPopup");
         var ending = MainView.Instance.EndingView.GetComponent<AnimationElement>();
+        RunUntil(() => tutorial.IsActive);
+        panels.OpenElement(settings);
+        RunUntil(() => settings.isAnimating);
+        // A close tapped while the popup slides in is dropped.
+        panels.CloseOverlayElement(settings);
+        RunUntil(() => settings.transform.localPosition == Vector3.zero);
+        Engine.Run(0.1f);
+        Assert.True(settings.IsActive && settings.gameObject.activeSelf && list.IsActive);
+
         panels.OpenElement(chat);
         RunUntil(() => list.isAnimating);
         Assert.False(chat.isAnimating);
-        panels.OpenElement(ending);
-        panels.OpenElement(settings, true);
-        RunUntil(() => chat.isAnimating);
-        Assert.False(list.IsActive || list.gameObject.activeSelf || tutorial.IsActive);
-        Assert.True(chat.transform.localPosition.x > 0);
-        RunUntil(() => chat.IsActive && settings.IsActive);
+        panels.OpenElement(settings);
+        panels.OpenElement(ending, true);
+        RunUntil(() => chat.IsActive);
+        Assert.False(list.IsActive || list.gameObject.activeSelf || tutorial.IsActive || settings.IsActive);
         Assert.Equal(Vector3.zero, chat.transform.localPosition);
-        Assert.False(ending.gameObject.activeSelf);
-
-        panels.OpenElement(ending);
+        // The queued main panel waits for the chat to settle, then closes it.
         RunUntil(() => ending.IsActive);
-        Assert.False(chat.gameObject.activeSelf || settings.gameObject.activeSelf);
+        Assert.False(chat.gameObject.activeSelf);
         Assert.Same(ending, panels.activeElement);
+
+        // A shown panel with no out animation, or a hidden one, still closes.
+        ending.OutAnimation = AnimationElement.AnimationType.NONE;
+        panels.OpenElement(chat);
+        RunUntil(() => chat.IsActive);
+        Assert.False(ending.IsActive || ending.gameObject.activeSelf);
+        chat.gameObject.SetActive(false);
+        panels.OpenElement(list);
+        RunUntil(() => list.IsActive);
+        Assert.False(chat.IsActive);
     }
 }
