@@ -235,14 +235,16 @@ public class Conversation : MonoBehaviour
 
     IEnumerator PlayEnding(string text)
     {
-        characterProfile.SaveCompletedEndings(conversationScore.GetEndingIndex());
+        // The ending is read before ResetScore zeroes the scores it comes from.
+        int endingIndex = conversationScore.GetEndingIndex();
+        characterProfile.SaveCompletedEndings(endingIndex);
         State.Encounters[Id].CurrentFeed.ClearHistory();
         State.Encounters[Id].CurrentFeed.Clear();
         conversationScore.ResetScore();
         AnswerIndexes.Clear();
         yield return new WaitForSeconds(1);
 
-        MainView.Instance.StartEndingsView(text, characterProfile.Name, characterProfile.GetTotalCompletedEndings(), conversationScore.GetEndingIndex());
+        MainView.Instance.StartEndingsView(text, characterProfile.Name, characterProfile.GetTotalCompletedEndings(), endingIndex);
 
         yield break;
     }

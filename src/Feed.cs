@@ -44,19 +44,11 @@ public class Feed
         if (history.Count == 0 && allItems.Count == 0)
             return null;
 
-        // Once every item has been reached the history restarts and the first item is returned
-        // again.
-        if (history.Count >= allItems.Count)
-        {
-            history = new List<FeedItem>();
-            return allItems.First();
-        }
-
         if (history.Count > 0)
         {
             FeedItem item = history.Last();
             // The last item is returned again while its wait runs or while an Input has no
-            // recorded answer.
+            // recorded answer, even when it is the final item.
             if (item != null && item.GetTimeLeftInSeconds() > 0)
             {
                 return item;
@@ -64,6 +56,14 @@ public class Feed
             {
                 return item;
             }
+        }
+
+        // Once every item has been reached the history restarts and the first item is returned
+        // again.
+        if (history.Count >= allItems.Count)
+        {
+            history = new List<FeedItem>();
+            return allItems.First();
         }
 
         FeedItem Item = allItems.Skip(history.Count).First();

@@ -68,9 +68,8 @@ public class State {
 			ES2.Save(Encounters.ToArray(), "state.txt?tag=encounters");
 		}
 		catch {
-			// A failed save deletes the stored state, so the next Load starts over.
-			Debug.Log("ERROR SAVING STATE - REMOVED STATE");
-			ES2.Delete("state.txt");
+			// A failed save keeps the last good state for the next Load.
+			Debug.Log("ERROR SAVING STATE - KEPT LAST STATE");
 		}
 	}
 }

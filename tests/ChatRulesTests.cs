@@ -10,7 +10,7 @@ public class ChatRulesTests : Game
     static FeedItem Item(FeedItemType type, float wait = 0) { return new FeedItem { Type = type, WaitTimeInSeconds = wait }; }
 
     [Fact]
-    public void FeedPlaysInOrderHoldsAnUnansweredInputAndARunningWaitAndRestarts()
+    public void FeedPlaysInOrderHoldsAnUnansweredInputEvenAtTheEndAndARunningWaitAndRestarts()
     {
         Start();
         var text = Item(FeedItemType.Text);
@@ -30,6 +30,13 @@ public class ChatRulesTests : Game
         Assert.Same(text, feed.Next());
         Assert.Empty(feed.GetHistory());
         Assert.Null(new Feed(new List<FeedItem>(), new List<FeedItem>()).Next());
+
+        var final = Item(FeedItemType.Input);
+        var held = new Feed(new List<FeedItem> { Item(FeedItemType.Text), final }, new List<FeedItem>());
+        held.Next();
+        held.Next();
+        Assert.Same(final, held.Next());
+        Assert.Equal(2, held.GetHistory().Count);
     }
 
     [Fact]
