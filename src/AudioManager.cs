@@ -102,8 +102,7 @@ public class AudioManager : MonoBehaviour
 
     void PoolSpeakers()
     {
-        // Every call builds another template object parented here, and it stays in the hierarchy
-        // next to the clones.
+        // Every call builds a template object parented here, clones it and then destroys it.
         this.speakerPrefab = new GameObject();
         this.speakerPrefab.name = "speaker";
         this.speakerPrefab.AddComponent<Speaker>();
@@ -127,6 +126,8 @@ public class AudioManager : MonoBehaviour
             // Add speaker to list
             this.speakers.Add(this.tmpSpeaker);
         }
+
+        Destroy(this.speakerPrefab);
     }
 
     /// <summary>

@@ -28,8 +28,7 @@ public static class Survey
         // Despite the name this caps the survey at indexes 0 to 2; once three answers are reported
         // it never shows again.
         var notShownToday = CurrentIndex <= 2;
-        // "> 2" requires three or more endings, not two.
-        var playerHasCompletedAtLeastTwoEndigs = PlayerPrefs.GetInt("num_endings", 0) > 2;
+        var playerHasCompletedAtLeastTwoEndigs = PlayerPrefs.GetInt("num_endings", 0) >= 2;
         var tenDaysAfterInstall = (DateTime.Now - installDate).TotalDays > 10;
 
         return hasInternet && notShownToday && (playerHasCompletedAtLeastTwoEndigs || tenDaysAfterInstall);

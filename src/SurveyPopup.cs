@@ -69,6 +69,9 @@ public class SurveyPopup : MonoBehaviour {
         var question = Container.GetComponentInChildren<UnityEngine.UI.ToggleGroup>();
         if (question != null) {
             var questionIndex = question.transform.GetSiblingIndex();
+            // Once reported, the index has moved on; a second tap before the next question shows
+            // sends nothing.
+            if (questionIndex != Survey.CurrentIndex) return;
             var slider = question.GetComponent<SurveyQuestionSlider>();
             if (slider != null) {
                 // Slider answers are the rounded slider value.

@@ -45,14 +45,14 @@ public class SurveyAndNoticeTests : Game
     }
 
     [Fact]
-    public void TheSurveyShowsAfterThreeEndingsOrTenDaysWhileOnlineAndUnfinished()
+    public void TheSurveyShowsAfterTwoEndingsOrTenDaysWhileOnlineAndUnfinished()
     {
         Start();
         SetSurveyIndex(2);
-        PlayerPrefs.SetInt("num_endings", 2);
+        PlayerPrefs.SetInt("num_endings", 1);
         Assert.False(Survey.ShouldShow(DateTime.Now.AddDays(-9)));
         Assert.True(Survey.ShouldShow(DateTime.Now.AddDays(-11)));
-        PlayerPrefs.SetInt("num_endings", 3);
+        PlayerPrefs.SetInt("num_endings", 2);
         Assert.True(Survey.ShouldShow(DateTime.Now));
         Application.internetReachability = NetworkReachability.NotReachable;
         Assert.False(Survey.ShouldShow(DateTime.Now));
