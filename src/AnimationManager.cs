@@ -10,7 +10,7 @@ using UnityEngine;
 public class AnimationManager : MonoBehaviour {
 
     List<AnimationElement> elements = new List<AnimationElement>();
-    AnimationElement[] e;
+    AnimationElement[] allElements;
     public AnimationElement activeElement;
 
     public static AnimationManager Instance;
@@ -20,7 +20,7 @@ public class AnimationManager : MonoBehaviour {
     void Awake() {
         // The true argument includes inactive children so panels that start hidden are still
         // found.
-        e = GetComponentsInChildren<AnimationElement>(true);
+        allElements = GetComponentsInChildren<AnimationElement>(true);
         GetElements();
         // Objects are switched on or off to match each panel's IsActive before any animation is
         // requested.
@@ -31,14 +31,14 @@ public class AnimationManager : MonoBehaviour {
     void GetElements() {
         elements.Clear();
         // Each panel's children are marked here, since the panels' own Setup runs later, in Start.
-        for (int i = 0; i < e.Length; i++) {
-            foreach (AnimationElement child in e[i].ChildElements) {
+        for (int i = 0; i < allElements.Length; i++) {
+            foreach (AnimationElement child in allElements[i].ChildElements) {
                 child.isChild = true;
             }
         }
-        for (int i = 0; i < e.Length; i++) {
-            if (!e[i].isChild) {
-                elements.Add(e[i]);
+        for (int i = 0; i < allElements.Length; i++) {
+            if (!allElements[i].isChild) {
+                elements.Add(allElements[i]);
             }
         }
     }

@@ -116,7 +116,7 @@ public class AudioManager : MonoBehaviour
         // Create 30 speakers
         for (int i = 0; i < 30; i++)
         {
-            this.tmpSpeaker = ((GameObject)Instantiate(this.speakerPrefab, Vector3.zero, Quaternion.identity)).GetComponent<Speaker>();
+            this.tmpSpeaker = Instantiate(this.speakerPrefab, Vector3.zero, Quaternion.identity).GetComponent<Speaker>();
 
             this.tmpSpeaker.gameObject.transform.parent = this.transform;
 
