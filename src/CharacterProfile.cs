@@ -82,12 +82,12 @@ public class CharacterProfile : MonoBehaviour
             conversation = GetComponent<Conversation>();
 
         LoadCompletedEndings();
-        var completedEndigs = endingsArray.Where(e => e > 0).ToList();
+        var completedEndings = endingsArray.Where(e => e > 0).ToList();
 
         // The count only shows once at least one ending exists, e.g. two reached shows "2/4".
         if (GetTotalCompletedEndings() > 0)
         {
-            CompletedEndings.text = completedEndigs.Count.ToString() + "/4";
+            CompletedEndings.text = completedEndings.Count.ToString() + "/4";
             ToggleCompletedEnding(true);
         }
     }

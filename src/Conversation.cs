@@ -103,7 +103,7 @@ public class Conversation : MonoBehaviour
 
         if (feedItem.Type == FeedItemType.Responses)
         {
-            yield return ChooseRespons(feedItem);
+            yield return ChooseResponse(feedItem);
         }
 
         if (feedItem.Type == FeedItemType.Typing)
@@ -131,8 +131,8 @@ public class Conversation : MonoBehaviour
 
     private void LoadOldFeedItems()
     {
-        var allFeedITems = State.Encounters[Id].CurrentFeed.GetHistory();
-        foreach (var item in allFeedITems)
+        var allFeedItems = State.Encounters[Id].CurrentFeed.GetHistory();
+        foreach (var item in allFeedItems)
         {
             if (item.Type == FeedItemType.Text)
             {
@@ -189,7 +189,7 @@ public class Conversation : MonoBehaviour
         MainView.Instance.ToggleAnswerButtons(true);
     }
 
-    IEnumerator ChooseRespons(FeedItem feedItem)
+    IEnumerator ChooseResponse(FeedItem feedItem)
     {
         var encounter = State.Encounters[Id];
 
@@ -198,10 +198,10 @@ public class Conversation : MonoBehaviour
             .OrderByDescending(f => f.Timestamp)
             .FirstOrDefault();
 
-        var responsFeed = feedItem.Responses[lastAlternativesFeedItem.AnswerIndex];
-        var containsEnding = responsFeed.Any(f => f.Type == FeedItemType.Ending);
+        var responseFeed = feedItem.Responses[lastAlternativesFeedItem.AnswerIndex];
+        var containsEnding = responseFeed.Any(f => f.Type == FeedItemType.Ending);
 
-        encounter.AddToCurrentFeedImmediate(new Feed(responsFeed, new List<FeedItem>()));
+        encounter.AddToCurrentFeedImmediate(new Feed(responseFeed, new List<FeedItem>()));
 
         if (!containsEnding)
         {
@@ -261,10 +261,10 @@ public class Conversation : MonoBehaviour
 
             if (nextItem.GetTimeLeftInSeconds() > 60)
             {
-                var hourTimeStamp = DateTime.Now.AddSeconds(nextItem.GetTimeLeftInSeconds());
+                var noticeTime = DateTime.Now.AddSeconds(nextItem.GetTimeLeftInSeconds());
 
 #if !UNITY_EDITOR && (UNITY_IOS || UNITY_ANDROID)
-                LocalPushWrapper.ScheduleNotice((NoticeType)(1 + Id), hourTimeStamp, TextResource.GetString("push.new.message"), "waitPush");
+                LocalPushWrapper.ScheduleNotice((NoticeType)(1 + Id), noticeTime, TextResource.GetString("push.new.message"), "waitPush");
 #endif
             }
         }

@@ -65,7 +65,7 @@ public class ConversationTestScene : MonoBehaviour
         }
         if (feedItem.Type == FeedItemType.Responses)
         {
-            yield return ChooseRespons(feedItem);
+            yield return ChooseResponse(feedItem);
         }
         if (feedItem.Type == FeedItemType.Typing)
         {
@@ -120,12 +120,12 @@ public class ConversationTestScene : MonoBehaviour
         }
     }
 
-    IEnumerator ChooseRespons(FeedItem feedItem)
+    IEnumerator ChooseResponse(FeedItem feedItem)
     {
         // Alternative indexes are 1-based, so answer 1 selects Responses[0]; AnswerIndexes must
         // hold at least one answer here.
-        List<FeedItem> responsFeed = feedItem.Responses[AnswerIndexes[AnswerIndexes.Count - 1] - 1];
-        State.Encounters[Id].AddToCurrentFeed(new Feed(responsFeed, new List<FeedItem>()));
+        List<FeedItem> responseFeed = feedItem.Responses[AnswerIndexes[AnswerIndexes.Count - 1] - 1];
+        State.Encounters[Id].AddToCurrentFeed(new Feed(responseFeed, new List<FeedItem>()));
         // The responses are queued first, then the follow-up question is appended after them in
         // the same feed.
         State.Encounters[Id].AddNewQuestion();

@@ -68,34 +68,34 @@ public class Encounter
         for (int j = Conversation.AnswerIndexes.Count, i = 0; i < Questions[j].Count; i++)
         {
             bool isValid = true;
-            for (int ii = 0; ii < Questions[j][i].Requirements.Count; ii++)
+            for (int r = 0; r < Questions[j][i].Requirements.Count; r++)
             {
-                if (Questions[j][i].Requirements[ii].Type == RequirementType.Query)
+                if (Questions[j][i].Requirements[r].Type == RequirementType.Query)
                 {
                     // Query requirements use a 1-based question number and compare against the
                     // alternative chosen then.
-                    if (Conversation.AnswerIndexes[Questions[j][i].Requirements[ii].Question - 1] != Questions[j][i].Requirements[ii].Edition)
+                    if (Conversation.AnswerIndexes[Questions[j][i].Requirements[r].Question - 1] != Questions[j][i].Requirements[r].Edition)
                         isValid = false;
                 }
-                else if (Questions[j][i].Requirements[ii].Type == RequirementType.Points)
+                else if (Questions[j][i].Requirements[r].Type == RequirementType.Points)
                 {
                     //Hitta den högsta poängen
                     float max = -1;
                     // Ties keep the lowest ending index, because only a strictly greater score
                     // replaces the leader.
                     int endingOfHighest = 0;
-                    float[] temp = Conversation.conversationScore.GetScore();
-                    for (int iii = 0; iii < temp.Length; iii++)
+                    float[] scores = Conversation.conversationScore.GetScore();
+                    for (int ending = 0; ending < scores.Length; ending++)
                     {
-                        if (temp[iii] > max)
+                        if (scores[ending] > max)
                         {
-                            endingOfHighest = iii;
-                            max = temp[iii];
+                            endingOfHighest = ending;
+                            max = scores[ending];
                         }
                     }
 
                     //kolla om den högsta poäng är i slutet-frågan.
-                    if (endingOfHighest != Questions[j][i].Requirements[ii].Ending - 1)
+                    if (endingOfHighest != Questions[j][i].Requirements[r].Ending - 1)
                     {
                         isValid = false;
                     }
@@ -115,13 +115,13 @@ public class Encounter
 
         // Among valid questions, the one with the most requirements wins; ties keep the earliest
         // loaded.
-        int maxId = -1;
+        int maxRequirements = -1;
         int bestQuestionIndex = -1;
         for (int i = 0; i < validQuestions.Count; i++)
         {
-            if (validQuestions[i].Requirements.Count > maxId)
+            if (validQuestions[i].Requirements.Count > maxRequirements)
             {
-                maxId = validQuestions[i].Requirements.Count;
+                maxRequirements = validQuestions[i].Requirements.Count;
                 bestQuestionIndex = i;
             }
         }

@@ -66,13 +66,13 @@ public class Feed
             return allItems.First();
         }
 
-        FeedItem Item = allItems.Skip(history.Count).First();
+        FeedItem next = allItems.Skip(history.Count).First();
         if (history.Count > 0)
-            Item.Timestamp = history.Last().Timestamp.AddSeconds(history.Last().WaitTimeInSeconds);
+            next.Timestamp = history.Last().Timestamp.AddSeconds(history.Last().WaitTimeInSeconds);
         else
-            Item.Timestamp = DateTime.Now;
-        history.Add(Item);
-        return Item;
+            next.Timestamp = DateTime.Now;
+        history.Add(next);
+        return next;
     }
 
     public void ReportAnswer(int index)
