@@ -17,7 +17,7 @@ public class Question
     }
 
     /// <summary>
-    /// Used by the parser before its fields are filled.
+    /// Used when a saved state is read back.
     /// </summary>
     public Question() {}
 }

@@ -20,8 +20,7 @@ public static class QuestionParser
         {
             if (asset.name.Contains("question"))
             {
-                Question question = new Question();
-                question = LoadQuestion(asset.text);
+                Question question = LoadQuestion(asset.text);
                 // Encounters and their Questions groups must already exist for the character and
                 // question numbers in the file, or indexing throws.
                 Encounters[question.Character - 1].Questions[question.Index - 1].Add(question);
@@ -31,8 +30,7 @@ public static class QuestionParser
             if (asset.name.Contains("ending"))
             {
                 
-                Question question = new Question();
-                question = LoadQuestion(asset.text);
+                Question question = LoadQuestion(asset.text);
                 Encounters[question.Character - 1].Questions[question.Index - 1].Add(question);
             }
             
@@ -56,10 +54,10 @@ public static class QuestionParser
 
         // Expects an outer array whose first element is an array whose first object describes the
         // question.
-        JArray fetching0 = JArray.Parse(asset);
-        JArray requirementArrayJAR = fetching0[0].Value<JArray>();
-        JObject thisQ = requirementArrayJAR[0].Value<JObject>();
-        JArray requirements = thisQ["requirements"].Value<JArray>();
+        JArray root = JArray.Parse(asset);
+        JArray questionArray = root[0].Value<JArray>();
+        JObject questionObject = questionArray[0].Value<JObject>();
+        JArray requirements = questionObject["requirements"].Value<JArray>();
 
         if (requirements.Count > 0)
         {
@@ -75,42 +73,42 @@ public static class QuestionParser
 
                 if (Type == RequirementType.Query)
                 {
-                    Requirement temp_req = new Requirement(
+                    Requirement requirement = new Requirement(
                         Type, 
                         (int)thisReq["question"], 
                         (int)thisReq["alternative"]
                     );
-                    Requirements.Add(temp_req);
+                    Requirements.Add(requirement);
                 }
 
                 else if (Type == RequirementType.Points)
                 {
                     int endingNr;
-                    string tempString = thisReq["ending"].Value<string>();
+                    string endingName = thisReq["ending"].Value<string>();
                     // Only the last character of the ending string is used, so ending names past 9
                     // are read wrongly; a non-digit gives 0.
-                    Int32.TryParse((tempString[tempString.Length - 1]).ToString(), out endingNr);
-                    Requirement temp_req = new Requirement(
+                    Int32.TryParse((endingName[endingName.Length - 1]).ToString(), out endingNr);
+                    Requirement requirement = new Requirement(
                         Type, 
                         endingNr
                     );
-                    Requirements.Add(temp_req);
+                    Requirements.Add(requirement);
                 }
             }
         }
 
-        int Index = thisQ["question"].Value<int>();
-        int Character = thisQ["character"].Value<int>();
+        int Index = questionObject["question"].Value<int>();
+        int Character = questionObject["character"].Value<int>();
 
-        JArray feed = thisQ["feed"].Value<JArray>();
+        JArray feed = questionObject["feed"].Value<JArray>();
         for (int i = 0; i < feed.Count; i++)
         {
             FeedItem feedItem = new FeedItem();
             feedItem.Alternatives = new List<Alternative>();
             feedItem.Responses = new List<List<FeedItem>>();
-            string txt = feed[i]["type"].Value<string>();
-            txt = char.ToUpper(txt[0]) + txt.Substring(1);
-            FeedItemType type = (FeedItemType)Enum.Parse(typeof(FeedItemType), txt);
+            string typeName = feed[i]["type"].Value<string>();
+            typeName = char.ToUpper(typeName[0]) + typeName.Substring(1);
+            FeedItemType type = (FeedItemType)Enum.Parse(typeof(FeedItemType), typeName);
 
             // Wait and Typing both read value as seconds.
             if (type == FeedItemType.Wait || type == FeedItemType.Typing)
@@ -143,13 +141,13 @@ public static class QuestionParser
                     // AnswerIndexes.
                     thisAlternative.Index = j + 1;
                     thisAlternative.Content = alternatives[j]["value"].Value<string>();
-                    JObject tText = alternatives[j]["points"].Value<JObject>();
+                    JObject pointsObject = alternatives[j]["points"].Value<JObject>();
                     // Points are read from keys end1, end2 and so on; every key in points must
                     // follow that pattern, or the lookup fails.
-                    float[] Points = new float[tText.Count];
-                    for (int ii = 0; ii < tText.Count; ii++)
+                    float[] Points = new float[pointsObject.Count];
+                    for (int ii = 0; ii < pointsObject.Count; ii++)
                     {
-                        Points[ii] = tText["end" + (ii + 1)].Value<float>();
+                        Points[ii] = pointsObject["end" + (ii + 1)].Value<float>();
                     }
                     thisAlternative.Points = Points;
                     feedItem.Alternatives.Add(thisAlternative);
@@ -165,32 +163,32 @@ public static class QuestionParser
                 for (int j = 0; j < responses.Count; j++)
                 {
                     // Each response list matches the alternative at the same position, used by
-                    // ChooseRespons.
-                    JArray thisresponseArray = responses[j]["response"].Value<JArray>();
+                    // ChooseResponse.
+                    JArray thisResponseArray = responses[j]["response"].Value<JArray>();
                     List<FeedItem> thisResponse = new List<FeedItem>();
 
-                    for (int jj = 0; jj < thisresponseArray.Count; jj++)
+                    for (int jj = 0; jj < thisResponseArray.Count; jj++)
                     {
                         FeedItem thisResponseFeedItem = new FeedItem();
-                        string langType = thisresponseArray[jj]["type"].Value<string>();
-                        langType = char.ToUpper(langType[0]) + langType.Substring(1);
-                        FeedItemType temp_type = (FeedItemType)Enum.Parse(typeof(FeedItemType), langType);
+                        string responseTypeName = thisResponseArray[jj]["type"].Value<string>();
+                        responseTypeName = char.ToUpper(responseTypeName[0]) + responseTypeName.Substring(1);
+                        FeedItemType responseType = (FeedItemType)Enum.Parse(typeof(FeedItemType), responseTypeName);
 
-                        if (temp_type == FeedItemType.Wait || temp_type == FeedItemType.Typing)
+                        if (responseType == FeedItemType.Wait || responseType == FeedItemType.Typing)
                         {
-                            thisResponseFeedItem.WaitTimeInSeconds = thisresponseArray[jj]["value"].Value<float>();
-                            thisResponseFeedItem.Type = temp_type;
+                            thisResponseFeedItem.WaitTimeInSeconds = thisResponseArray[jj]["value"].Value<float>();
+                            thisResponseFeedItem.Type = responseType;
                         }
-                        else if (temp_type == FeedItemType.Message)
+                        else if (responseType == FeedItemType.Message)
                         {
-                            thisResponseFeedItem.Content = thisresponseArray[jj]["value"].Value<string>();
-                            thisResponseFeedItem.TheirMessage = thisresponseArray[jj]["person"].Value<string>() == "left";
-                            thisResponseFeedItem.Type = temp_type;
+                            thisResponseFeedItem.Content = thisResponseArray[jj]["value"].Value<string>();
+                            thisResponseFeedItem.TheirMessage = thisResponseArray[jj]["person"].Value<string>() == "left";
+                            thisResponseFeedItem.Type = responseType;
                         }
-                        else if (temp_type == FeedItemType.Ending)
+                        else if (responseType == FeedItemType.Ending)
                         {
-                            thisResponseFeedItem.Content = thisresponseArray[jj]["value"].Value<string>();
-                            thisResponseFeedItem.Type = temp_type;
+                            thisResponseFeedItem.Content = thisResponseArray[jj]["value"].Value<string>();
+                            thisResponseFeedItem.Type = responseType;
                         }
                         thisResponse.Add(thisResponseFeedItem);
                     }
