@@ -17,7 +17,7 @@ public class LocalPushWrapperAndroid {
 	/// </summary>
 	static LocalPushWrapperAndroid() {
 		loadNotificationIds();
-		EtceteraAndroidManager.notificationReceivedEvent += NotificationRecieved;
+		EtceteraAndroidManager.notificationReceivedEvent += NotificationReceived;
 	}
 
 	public static void CheckForNotifications() {
@@ -122,7 +122,7 @@ public class LocalPushWrapperAndroid {
 		}
 	}
 
-	public static void NotificationRecieved(string data) {
+	public static void NotificationReceived(string data) {
 		if (data.StartsWith("t:")) {
 			data = data.Replace("t:", string.Empty);
 			var type = (NoticeType)Int32.Parse(data);

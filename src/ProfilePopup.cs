@@ -29,10 +29,10 @@ public class ProfilePopup : MonoBehaviour {
 		ES2.Save(InputFieldUniversityTitle.text, "PlayerUniversityTitle");
 		ES2.Save(InputFieldBioContainer.text, "PlayerBioContainer");
 		
-		var getChildren = GetComponentsInChildren<LayoutElement>();
+		var children = GetComponentsInChildren<LayoutElement>();
 		// Saves the name of the LayoutElement child at the snapped page, so the child order under
 		// this popup must match the ScrollSnap page order.
-		ES2.Save(getChildren[scrollSnap.CurrentPage()].name, "PlayerProfilePic");
+		ES2.Save(children[scrollSnap.CurrentPage()].name, "PlayerProfilePic");
 	}
 	
 	private void LoadPlayerProfile(){
@@ -60,10 +60,10 @@ public class ProfilePopup : MonoBehaviour {
 		// opens on it.
 		if (ES2.Exists("PlayerProfilePic"))
 		{
-			string getName = ES2.Load<string>("PlayerProfilePic");
+			string savedName = ES2.Load<string>("PlayerProfilePic");
 			foreach (GameObject g in ProfilePics)
 			{
-				if(g.name == getName)
+				if(g.name == savedName)
 				{
 					g.transform.SetAsFirstSibling();
 				}

@@ -25,13 +25,12 @@ public static class Survey
     public static bool ShouldShow(DateTime installDate)
     {
         var hasInternet = Application.internetReachability != NetworkReachability.NotReachable;
-        // Despite the name this caps the survey at indexes 0 to 2; once three answers are reported
-        // it never shows again.
-        var notShownToday = CurrentIndex <= 2;
-        var playerHasCompletedAtLeastTwoEndigs = PlayerPrefs.GetInt("num_endings", 0) >= 2;
+        // The survey has questions 0 to 2; once three answers are reported it never shows again.
+        var hasQuestionsLeft = CurrentIndex <= 2;
+        var playerHasCompletedAtLeastTwoEndings = PlayerPrefs.GetInt("num_endings", 0) >= 2;
         var tenDaysAfterInstall = (DateTime.Now - installDate).TotalDays > 10;
 
-        return hasInternet && notShownToday && (playerHasCompletedAtLeastTwoEndigs || tenDaysAfterInstall);
+        return hasInternet && hasQuestionsLeft && (playerHasCompletedAtLeastTwoEndings || tenDaysAfterInstall);
     }
 
     public static UnityWebRequestAsyncOperation ReportAnswer(int question, string answer, int questionResponse = -1)

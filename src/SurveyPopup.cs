@@ -18,7 +18,7 @@ public class SurveyPopup : MonoBehaviour {
         // Opens the popup only if it is not already the active element.
         if (AnimManager != null && AnimManager.activeElement != animElement)
         {
-            AnimManager.OpenElement(this.gameObject.GetComponent<AnimationElement>(), true);
+            AnimManager.OpenElement(animElement, true);
         }
 
         return this;
@@ -47,7 +47,7 @@ public class SurveyPopup : MonoBehaviour {
         // An index past the last child leaves every question hidden without marking the survey
         // done.
         if (Container.childCount <= index) return;
-        var questionTransform = Container.GetChild((int)index); ;
+        var questionTransform = Container.GetChild(index);
         if (questionTransform.GetComponent<UnityEngine.UI.ToggleGroup>() != null)
         {
             questionTransform.gameObject.SetActive(true);
