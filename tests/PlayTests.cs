@@ -5,7 +5,7 @@ using SevenTeensProto;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 5: start, chat, answer and branch, reach an ending, leave and come back.</summary>
+/// <summary>Start, chat, answer and branch, reach an ending, leave and come back.</summary>
 public class PlayTests : Game
 {
     [Fact]

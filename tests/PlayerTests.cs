@@ -4,7 +4,7 @@ using SevenTeensProto;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6, 7, 9 and 10: profile, settings, sound and panels.</summary>
+/// <summary>The profile, settings, sound and panels.</summary>
 public class PlayerTests : Game
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12 and 13: the conversation test scene and the soft mask helpers.</summary>
+/// <summary>The conversation test scene and the soft mask helpers.</summary>
 public class SceneHelperTests : Game
 {
     [Fact]

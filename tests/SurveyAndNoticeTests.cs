@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8 and 11: the survey against the server stand-in, and the reminder notices.</summary>
+/// <summary>The survey against the server stand-in, and the reminder notices.</summary>
 public class SurveyAndNoticeTests : Game
 {
     [Fact]
